@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Collections;
 using C1.Win;
 using C1.Win.C1FlexGrid;
-using YCH.ProControl;
 
 namespace Autometer
 {

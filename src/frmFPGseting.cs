@@ -301,7 +301,7 @@ namespace Autometer
             string sql;
             DataTable dt;
             string shijanShi;
-            shijanShi = "";
+            shijanShi = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
             sql="select *  from 抄表_电表编号 where 电表编号='" + sqlText(meterNumber) +"' ";
             dt=dataConection.Data.GetDataTable(sql);
             double huGanFactor=1;
