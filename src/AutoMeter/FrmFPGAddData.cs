@@ -244,6 +244,7 @@ namespace Autometer
                 c1FlexGrid1.Cols[i].AllowEditing = c1FlexGrid1.Cols[i].Name == "起始读数" || c1FlexGrid1.Cols[i].Name == "结束读数";
             }
             ResetColumnNames(ref c1FlexGrid1);
+            c1FlexGrid1.AutoSizeCols();
             labinfo.Text = "峰：" + feng.ToString() + "    平：" + ping.ToString() + "    谷：" + gu.ToString();
         }
 

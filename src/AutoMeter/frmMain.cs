@@ -149,11 +149,17 @@ namespace Autometer
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "自动抄表";
             this.Activated += new System.EventHandler(this.frmMain_Activated);
+            this.Load += new System.EventHandler(this.frmMain_Load);
             ((System.ComponentModel.ISupportInitialize)(this.c1FlexGrid1)).EndInit();
             this.ResumeLayout(false);
 
         }
         #endregion
+
+        private void frmMain_Load(object sender, System.EventArgs e)
+        {
+            queryData();
+        }
 
         private void frmMain_Activated(object sender, System.EventArgs e)
         {

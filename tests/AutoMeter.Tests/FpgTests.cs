@@ -102,6 +102,18 @@ namespace AutoMeter.Tests
                 Assert.Equal(new object[] { "M1", 40.0, 20.0, 5.0, 10.0 }, new[] { grid.Rows[1]["电表"], grid.Rows[1]["总电量"], grid.Rows[1]["峰"], grid.Rows[1]["平"], grid.Rows[1]["谷"] });
                 Assert.Equal(new object[] { "M2", 0.0, 0.0 }, new[] { grid.Rows[2]["电表"], grid.Rows[2]["总电量"], grid.Rows[2]["峰"] });
 
+                string xls = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".xls");
+                Ui.SaveAs = xls;
+                Ui.Click(form, "menuItem2");
+                Assert.Equal(new[] { "导出成功！" }, Ui.Messages);
+                using (var file = System.IO.File.OpenRead(xls))
+                {
+                    var sheet = new NPOI.HSSF.UserModel.HSSFWorkbook(file).GetSheet("Sheet1");
+                    Assert.Equal("总电量", sheet.GetRow(0).GetCell(3).StringCellValue);
+                    Assert.Equal(40.0, sheet.GetRow(1).GetCell(3).NumericCellValue);
+                }
+                System.IO.File.Delete(xls);
+
                 Ui.Get<RadioButton>(form, "radioButton2").Checked = true;
                 Ui.Get<TextBox>(form, "textBh").Text = "M1";
                 Ui.Click(form, "button1");

@@ -36,7 +36,7 @@ namespace AutoMeter.Tests
                 frmMain main = frmMain.DefInstance;
                 try
                 {
-                    Ui.Call(main, "frmMain_Activated", main, EventArgs.Empty);
+                    main.Show();
                     var grid = Ui.Get<ZhiBanCommon.MyC1FlexGrid>(main, "c1FlexGrid1");
                     Assert.Equal(2, grid.Rows.Count);
                     Assert.Equal("早班", grid.Rows[1]["计划名称"].ToString());

@@ -37,10 +37,22 @@ namespace AutoMeter.Tests
             ready.WaitOne();
         }
 
+        /// <summary>The path to type into the next save dialog.</summary>
+        public static string SaveAs;
+
         static void CloseMessageBoxes()
         {
             foreach (Form form in ToArray(Application.OpenForms))
             {
+                if (form.GetType().FullName == "System.Windows.Forms.CommonDialog+DialogForm" && SaveAs != null)
+                {
+                    var boxes = new List<Control>();
+                    foreach (Control c in form.Controls) if (c is ComboBox) boxes.Add(c);
+                    boxes[1].Text = SaveAs;
+                    SaveAs = null;
+                    foreach (Control c in form.Controls) if (c is Button && c.Text == "Save") ((Button)c).PerformClick();
+                    continue;
+                }
                 if (form.GetType().Name != "MessageBoxForm") continue;
                 Messages.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
                 form.DialogResult = DialogResult.OK;
