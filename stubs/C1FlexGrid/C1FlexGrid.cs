@@ -276,8 +276,8 @@ namespace C1.Win.C1FlexGrid
             }
         }
 
-        // at least the font's height: Mono draws no text that is taller than its cell (Chinese glyphs are)
-        public int DefaultSize { get { return g.RowTemplate.Height; } set { value = Math.Max(value, g.Font.Height + 6); g.RowTemplate.Height = value; foreach (DataGridViewRow x in R) x.Height = value; } }
+        // rows made from now on, at least the font's height: Mono draws no text taller than its cell (Chinese glyphs are)
+        public int DefaultSize { get { return g.RowTemplate.Height; } set { g.RowTemplate.Height = Math.Max(value, g.Font.Height + 9); } }
 
         public Row Add() { DataTable t = g.DataSource as DataTable; if (t != null) t.Rows.Add(t.NewRow()); else R.Add(); return new Row(g, Count - 1); }
 
