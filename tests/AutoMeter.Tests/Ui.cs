@@ -26,7 +26,7 @@ namespace AutoMeter.Tests
                 host = new Control();
                 host.CreateControl();
                 var timer = new System.Windows.Forms.Timer { Interval = 50 };
-                timer.Tick += (s, e) => CloseMessageBoxes();
+                timer.Tick += (s, e) => AnswerDialogs();
                 timer.Start();
                 ready.Set();
                 Application.Run();
@@ -40,7 +40,7 @@ namespace AutoMeter.Tests
         /// <summary>The path to type into the next save dialog.</summary>
         public static string SaveAs;
 
-        static void CloseMessageBoxes()
+        static void AnswerDialogs()
         {
             foreach (Form form in ToArray(Application.OpenForms))
             {
