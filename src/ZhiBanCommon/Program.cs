@@ -24,10 +24,10 @@ namespace ZhiBanCommon
         {
             KeyValueConfigurationCollection settings = ConfigurationManager.OpenExeConfiguration(typeof(Program).Assembly.Location).AppSettings.Settings;
             DataInfo info = new DataInfo();
-            info.Server = settings["Server"] == null ? null : settings["Server"].Value;
-            info.Catalog = settings["Catalog"] == null ? null : settings["Catalog"].Value;
-            info.UserName = settings["UserName"] == null ? null : settings["UserName"].Value;
-            info.Password = settings["Password"] == null ? null : settings["Password"].Value;
+            info.Server = settings["Server"]?.Value;
+            info.Catalog = settings["Catalog"]?.Value;
+            info.UserName = settings["UserName"]?.Value;
+            info.Password = settings["Password"]?.Value;
             return info;
         }
 
