@@ -86,12 +86,15 @@ select m.部门编号 as 部门, m.电表编号 as 电表,
 from 抄表_电表编号 m left join (
     select b.电表编号, coalesce(s.时间类型, '平') as 类型,
         case when e.电表度数 > b.电表度数 then e.电表度数 - b.电表度数 else 0 end as 电量
-    from (select y.t as 起, (select min(x.t) from (select 起始时间 as t from 抄表_峰平谷时段设置
-                union select 结束时间 from 抄表_峰平谷时段设置) x where x.t > y.t) as 止
-          from (select 起始时间 as t from 抄表_峰平谷时段设置 union select 结束时间 from 抄表_峰平谷时段设置) y) p
+    from (select y.t as 起, coalesce((select min(x.t) from (select 起始时间 as t from 抄表_峰平谷时段设置
+                union select 结束时间 from 抄表_峰平谷时段设置) x where x.t > y.t),
+            (select max(结束时间) from 抄表_峰平谷时段设置 where 结束时间 = '00:00')) as 止
+          from (select 起始时间 as t from 抄表_峰平谷时段设置
+                union select 结束时间 from 抄表_峰平谷时段设置 where 结束时间 <> '00:00') y) p
     left join 抄表_峰平谷时段设置 s on s.起始时间 = p.起 and s.结束时间 = p.止
     join 抄表_数据 b on substring(b.抄表时间, 12, 5) = p.起
-    join 抄表_数据 e on e.电表编号 = b.电表编号 and e.抄表时间 = concat(left(b.抄表时间, 11), p.止)
+    join 抄表_数据 e on e.电表编号 = b.电表编号 and cast(concat(e.抄表时间, ':00') as datetime) = case when p.止 is not null then
+        dateadd(day, case when p.止 = '00:00' then 1 else 0 end, cast(concat(left(b.抄表时间, 11), p.止, ':00') as datetime)) end
     where concat(b.抄表时间, ':00') >= @p_begintime and concat(e.抄表时间, ':00') <= @p_endtime) f on f.电表编号 = m.电表编号
 group by m.部门编号, m.电表编号
 order by m.电表编号

@@ -268,8 +268,16 @@ namespace Autometer
         private void addproc()
         {
             string sql,sttime,edtime;
-            sttime=Convert.ToDateTime(this.txtSttime.Text).ToString("HH:mm");
-            edtime=Convert.ToDateTime( this.txtEdtime.Text).ToString("HH:mm");
+            try
+            {
+                sttime=Convert.ToDateTime(this.txtSttime.Text).ToString("HH:mm");
+                edtime=Convert.ToDateTime( this.txtEdtime.Text).ToString("HH:mm");
+            }
+            catch (FormatException)
+            {
+                MessageBox.Show("输入格式不正确");
+                return;
+            }
             sql = "insert into 抄表_峰平谷时段设置 (时间类型,起始时间,结束时间) values('" + sqlText(this.cmbLx.Text) + "','" + sttime
                 + "','" + edtime + "')";
             dataConection.Data.ExecuteNoneQuery(sql);
@@ -286,8 +294,11 @@ namespace Autometer
 
         private void delProc()
         {
-            string sql;
-            sql = "delete from 抄表_峰平谷时段设置 where 时间类型='" + sqlText(this.cmbLx.Text) + "' and 起始时间='" + sqlText(this.txtSttime.Text) + "' and 结束时间='" + sqlText(this.txtEdtime.Text) + "' ";
+            string sql,sttime,edtime;
+            DateTime time;
+            sttime = DateTime.TryParse(this.txtSttime.Text, out time) ? time.ToString("HH:mm") : this.txtSttime.Text;
+            edtime = DateTime.TryParse(this.txtEdtime.Text, out time) ? time.ToString("HH:mm") : this.txtEdtime.Text;
+            sql = "delete from 抄表_峰平谷时段设置 where 时间类型='" + sqlText(this.cmbLx.Text) + "' and 起始时间='" + sqlText(sttime) + "' and 结束时间='" + sqlText(edtime) + "' ";
             dataConection.Data.ExecuteNoneQuery(sql);
 
             fpg.saveFPGjh();

@@ -45,6 +45,8 @@ namespace Autometer
         CFpg fpg;
         //查询出的时段，用来判断哪些读数被修改过
         struFPGtime[] times;
+        //查询出的时段所属的电表编号
+        string timesBh;
 
         public FrmFPGAddData()
         {
@@ -223,7 +225,8 @@ namespace Autometer
         //按时段列出起止读数，合计峰平谷电量
         private void queryData()
         {
-            times = fpg.createTimeArray(txtBh.Text.Trim(), txtStrq.Value.ToString("yyyy-MM-dd"), txtEdrq.Value.ToString("yyyy-MM-dd"));
+            timesBh = txtBh.Text.Trim();
+            times = fpg.createTimeArray(timesBh, txtStrq.Value.ToString("yyyy-MM-dd"), txtEdrq.Value.ToString("yyyy-MM-dd"));
             float feng = 0, ping = 0, gu = 0;
             fpg.FPGtj(times, ref feng, ref ping, ref gu);
 
@@ -248,14 +251,14 @@ namespace Autometer
             labinfo.Text = "峰：" + feng.ToString() + "    平：" + ping.ToString() + "    谷：" + gu.ToString();
         }
 
-        //保存改过的读数：每个读数记在它的抄表时间上，替换该电表在这一时间的原读数
+        //保存改过的读数：每个读数记在它的抄表时间上，替换查询出的电表在这一时间的原读数；清空或不是数字的读数不保存
         private void saveData()
         {
             if (times == null)
             {
                 return;
             }
-            string bh = txtBh.Text.Trim().Replace("'", "''");
+            string bh = timesBh.Replace("'", "''");
             ArrayList sqls = new ArrayList();
             for (int i = 0; i < times.Length; i++)
             {
@@ -268,12 +271,13 @@ namespace Autometer
 
         private void addReading(ArrayList sqls, string bh, string time, string oldNum, string num)
         {
-            if (num == oldNum)
+            double value;
+            if (num == oldNum || !double.TryParse(num, out value))
             {
                 return;
             }
             sqls.Add("delete from 抄表_数据 where 电表编号='" + bh + "' and 抄表时间='" + time + "'");
-            sqls.Add("insert into 抄表_数据 (计划名称,电表编号,电表度数,时间,抄表时间) values('峰平谷抄表计划','" + bh + "'," + Convert.ToDouble(num) + ",getdate(),'" + time + "')");
+            sqls.Add("insert into 抄表_数据 (计划名称,电表编号,电表度数,时间,抄表时间) values('峰平谷抄表计划','" + bh + "'," + value + ",getdate(),'" + time + "')");
         }
     }
 }

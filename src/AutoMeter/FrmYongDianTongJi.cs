@@ -642,7 +642,7 @@ namespace Autometer
             }
             else
             {
-                GroupID = "";
+                GroupID = CheckedNodeID(TreeView2.Nodes);
             }
         }
 
@@ -654,8 +654,28 @@ namespace Autometer
             }
             else
             {
-                DeptCode = "";
+                DeptCode = CheckedNodeID(TreeView1.Nodes);
             }
+        }
+
+        /// <summary>
+        /// 树中第一个勾选节点的编号，没有勾选时为空
+        /// </summary>
+        private static string CheckedNodeID(TreeNodeCollection nodes)
+        {
+            foreach (TELLEVAN.Windows.Forms.TreeNode node in nodes)
+            {
+                if (node.Checked)
+                {
+                    return node.NodeID;
+                }
+                string nodeID = CheckedNodeID(node.Nodes);
+                if (nodeID != "")
+                {
+                    return nodeID;
+                }
+            }
+            return "";
         }
 
 

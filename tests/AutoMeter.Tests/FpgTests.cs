@@ -43,6 +43,8 @@ namespace AutoMeter.Tests
                     Ui.Get<TextBox>(form, "txtEdtime").Text = period[2];
                     Ui.Click(form, "button1");
                 }
+                Ui.Get<TextBox>(form, "txtSttime").Text = "";
+                Ui.Click(form, "button1");
                 Assert.Equal("计划总小时数：11.5", Ui.Get<Label>(form, "labinfo").Text);
                 Assert.Equal("00:00,08:00,11:30", Db.Table("select 时间 from 抄表_计划 where 计划名称='峰平谷抄表计划'").Rows[0][0]);
 
@@ -52,7 +54,7 @@ namespace AutoMeter.Tests
                 Assert.Equal("00:00", Ui.Get<TextBox>(form, "txtSttime").Text);
                 Assert.Equal("谷", Ui.Get<ComboBox>(form, "cmbLx").Text);
                 Ui.Click(form, "button2");
-                Assert.Equal(new[] { "添加完成", "添加完成", "删除完成" }, Ui.Messages);
+                Assert.Equal(new[] { "添加完成", "添加完成", "输入格式不正确", "删除完成" }, Ui.Messages);
                 Assert.Equal("计划总小时数：3.5", Ui.Get<Label>(form, "labinfo").Text);
                 form.Close();
             });
@@ -148,19 +150,41 @@ namespace AutoMeter.Tests
                 Assert.Equal(7, grid.Rows.Count);
                 Assert.Equal(new object[] { "2026-11-02 00:00", "2026-11-02 08:00", "谷", "100" }, new[] { grid.Rows[1]["起始时间"], grid.Rows[1]["结束时间"], grid.Rows[1]["类型"], grid.Rows[1]["起始读数"] });
 
-                string[,] typed = { { "100", "110" }, { "110", "130" }, { "130", "135" }, { "140", "150" }, { "150", "170" }, { "170", "171" } };
+                string[,] typed = { { "100", "110" }, { "110", "130" }, { "130", "135" }, { "140", "150" }, { "150", "170" }, { "170", "" } };
                 for (int i = 0; i < 6; i++)
                 {
                     grid.Rows[i + 1]["起始读数"] = typed[i, 0];
                     grid.Rows[i + 1]["结束读数"] = typed[i, 1];
                 }
                 Ui.Click(form, "button2");
-                Assert.Equal(new[] { "保存完成" }, Ui.Messages);
-                Assert.Equal("峰：40    平：6    谷：20", Ui.Get<Label>(form, "labinfo").Text);
+                Assert.Equal("峰：40    平：5    谷：20", Ui.Get<Label>(form, "labinfo").Text);
+
+                Ui.Get<TextBox>(form, "txtBh").Text = "M2";
+                grid.Rows[1]["起始读数"] = "99";
+                Ui.Click(form, "button2");
+                Assert.Equal(new[] { "保存完成", "保存完成" }, Ui.Messages);
                 form.Close();
             });
+            Assert.Equal("99", Db.Table("select 电表度数 from 抄表_数据 where 电表编号='M1' and 抄表时间='2026-11-02 00:00'").Rows[0][0].ToString());
             Assert.Equal("170", Db.Table("select 电表度数 from 抄表_数据 where 电表编号='M1' and 抄表时间='2026-11-03 12:00'").Rows[0][0].ToString());
             Assert.Equal(1, Db.Table("select * from 抄表_数据 where 抄表时间='2026-11-02 00:00'").Rows.Count);
+        }
+
+        [Fact]
+        public void PeriodEndingAtMidnightRunsToTheNextDay()
+        {
+            Db.Exec("insert into 抄表_峰平谷时段设置 (时间类型,起始时间,结束时间) values('峰','08:00','22:00')",
+                "insert into 抄表_峰平谷时段设置 (时间类型,起始时间,结束时间) values('谷','22:00','00:00')");
+            new CFpg().saveFPGjh();
+            Db.Meter("M1", "一号表", "001", "1", 1, 0);
+            Reading("M1", Day, "08:00", 100);
+            Reading("M1", Day, "22:00", 150);
+            Reading("M1", Day.AddDays(1), "00:00", 160);
+            float feng = 0, ping = 0, gu = 0;
+            new CFpg().FPGtj(new CFpg().createTimeArray("M1", "2026-11-02", "2026-11-03"), ref feng, ref ping, ref gu);
+            Assert.Equal(new[] { 50f, 0f, 10f }, new[] { feng, ping, gu });
+            DataTable total = Db.Table("HD_sp_GetMeterTotal @p_begintime='2026-11-02',@p_endtime='2026-11-03'");
+            Assert.Equal(new object[] { 50.0, 0.0, 10.0 }, new[] { total.Rows[0]["峰"], total.Rows[0]["平"], total.Rows[0]["谷"] });
         }
     }
 }

@@ -63,7 +63,9 @@ namespace AutoMeter.Tests
             {
                 var form = OpenPlan("新增", 0, "");
                 Ui.Get<TextBox>(form, "txtJihuaname").Text = "每月计划";
-                Ui.Get<TextBox>(form, "txtMonTime").Text = "26 8:30";
+                Ui.Get<TextBox>(form, "txtMonTime").Text = "26 8：30";
+                Ui.Click(form, "button3");
+                Ui.Get<TextBox>(form, "txtMonTime").Text = "26 8点";
                 Ui.Click(form, "button3");
                 Ui.Get<TextBox>(form, "txtMonTime").Text = "5 17:00";
                 Ui.Click(form, "button3");
@@ -72,7 +74,7 @@ namespace AutoMeter.Tests
                 Ui.Get<ZhiBanCommon.MyC1FlexGrid>(form, "c1FlexGrid1").Row = 3;
                 Ui.Click(form, "button4");
                 Ui.Click(form, "button1");
-                Assert.Equal(new[] { "保存完成" }, Ui.Messages);
+                Assert.Equal(new[] { "输入格式不正确", "保存完成" }, Ui.Messages);
 
                 form = OpenPlan("新增", 0, "");
                 Ui.Get<TextBox>(form, "txtJihuaname").Text = "每周计划";
@@ -87,9 +89,12 @@ namespace AutoMeter.Tests
                 Ui.Get<RadioButton>(form, "radday").Checked = true;
                 Ui.Get<TextBox>(form, "dayTime").Text = "8:00";
                 Ui.Click(form, "button6");
-                Ui.Get<TextBox>(form, "dayTime").Text = "20:15";
+                Ui.Get<TextBox>(form, "dayTime").Text = "20：15";
+                Ui.Click(form, "button6");
+                Ui.Get<TextBox>(form, "dayTime").Text = "";
                 Ui.Click(form, "button6");
                 Ui.Click(form, "button1");
+                Assert.Equal("输入格式不正确", Ui.Messages[3]);
 
                 form = OpenPlan("新增", 0, "");
                 Ui.Get<TextBox>(form, "txtJihuaname").Text = "分钟计划";

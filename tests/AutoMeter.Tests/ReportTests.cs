@@ -62,13 +62,19 @@ namespace AutoMeter.Tests
                 Assert.Equal("1:M1=0;2:M2=0;", Usage(total));
 
                 form.DateTimePicker2.Value = Day;
+                Node(form.TreeView1.Nodes, "001").Checked = false;
                 Node(form.TreeView1.Nodes, "001001").Checked = true;
+                Node(form.TreeView1.Nodes, "001002").Checked = true;
+                Node(form.TreeView1.Nodes, "001002").Checked = false;
                 Ui.Click(form, "Button1");
                 Assert.Equal("1:M1=30;", Usage(total));
 
                 Ui.Get<RadioButton>(form, "radioButton5").Checked = true;
                 Assert.Null(Node(form.TreeView2.Nodes, "3"));
+                Node(form.TreeView2.Nodes, "0").Checked = false;
                 Node(form.TreeView2.Nodes, "2").Checked = true;
+                Node(form.TreeView2.Nodes, "1").Checked = true;
+                Node(form.TreeView2.Nodes, "1").Checked = false;
                 Ui.Click(form, "Button1");
                 Assert.Equal("1:M2=5;", Usage(total));
 

@@ -49,6 +49,10 @@ namespace AutoMeter.Tests
             Data.SetTxtValue("天", "null");
             Assert.Equal("insert into 抄表_计划 ( 计划名称,次数,启用,天) values( '早班',2 ,1 ,null ) ", Data.ComposetoStr("insert", "抄表_计划", ""));
             Assert.Equal("update 抄表_计划 set 计划名称='早班',次数=2 ,启用=1 ,天=null  where id=1", Data.ComposetoStr("update", "抄表_计划", "id=1"));
+
+            Data.InitcomposeStr();
+            Data.SetTxtValue("计划名称", "张'三");
+            Assert.Equal("insert into 抄表_计划 ( 计划名称) values( '张''三') ", Data.ComposetoStr("insert", "抄表_计划", ""));
         }
 
         [Fact]
@@ -58,6 +62,27 @@ namespace AutoMeter.Tests
             Assert.Throws<SqlException>(() => Data.ExecuteNoneQueryMulti(new ArrayList { "insert into 抄表_计划任务电表 (计划名称,电表编号) values('早班','M1')", "insert into 没有的表 values(1)" }));
             Data.ExecuteNoneQueryMulti("insert into 抄表_计划任务电表 (计划名称,电表编号) values('早班','M2')");
             Assert.Equal("M2", Data.GetOneResult("select 电表编号 from 抄表_计划任务电表"));
+        }
+
+        [Fact]
+        public void MultiStatementReportsTheFailedConnectionItself()
+        {
+            string server = Data.Server;
+            Data.Server = "127.0.0.1,1";
+            Data.Timeout = 1;
+            try
+            {
+                Assert.Throws<SqlException>(() => Data.ExecuteNoneQueryMulti(new ArrayList { "select 1" }));
+                Assert.Throws<SqlException>(() => Data.ExecuteNoneQueryMulti(new Hashtable { { 1, "select 1" } }));
+                Assert.Throws<SqlException>(() => Data.ExecuteNoneQueryMulti("select 1"));
+            }
+            finally
+            {
+                Data.Server = server;
+                Data.Timeout = 0;
+            }
+            Assert.Throws<SqlException>(() => Data.ExecuteNoneQueryMulti(new ArrayList { "select 1" }, "127.0.0.1,1", null, null, null, "1"));
+            Assert.Throws<SqlException>(() => Data.ExecuteNoneQueryMulti(new Hashtable { { 1, "select 1" } }, "127.0.0.1,1", null, null, null, "1"));
         }
 
         [Fact]

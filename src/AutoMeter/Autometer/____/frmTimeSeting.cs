@@ -672,14 +672,22 @@ namespace Autometer
         #region ------------每月
         private void button3_Click(object sender, System.EventArgs e)
         {
-            month_add("1900-1-"+txtMonTime.Text);
+            month_add("1900-1-"+txtMonTime.Text.Replace("：", ":"));
         }
         private void month_add(string strDatetime)
         {
             string strDate ="";
             string strTime ="";
 
-            convert_day_time(strDatetime ,ref  strDate , ref strTime );
+            try
+            {
+                convert_day_time(strDatetime ,ref  strDate , ref strTime );
+            }
+            catch (System.FormatException)
+            {
+                System.Windows.Forms.MessageBox.Show("输入格式不正确");
+                return;
+            }
 
             c1FlexGrid1.Rows.Add();
             int sum = c1FlexGrid1.Rows.Count;
@@ -722,11 +730,19 @@ namespace Autometer
         #region ------------------ 每天
         private void button6_Click(object sender, System.EventArgs e)
         {
-            day_add(dayTime.Text);
+            day_add(dayTime.Text.Replace("：", ":"));
         }
         private void day_add(string strTime)
         {
-            strTime = System.Convert.ToDateTime(strTime).ToString("HH:mm");
+            try
+            {
+                strTime = System.Convert.ToDateTime(strTime).ToString("HH:mm");
+            }
+            catch (System.FormatException)
+            {
+                System.Windows.Forms.MessageBox.Show("输入格式不正确");
+                return;
+            }
 
             c1FlexGrid2.Rows.Add();
             int sum = c1FlexGrid2.Rows.Count;
@@ -967,7 +983,7 @@ namespace Autometer
 
         private void button2_Click(object sender, System.EventArgs e)
         {
-            cmet.delStruJihua(txtJihuaname.Text);
+            cmet.delStruJihua(jhmc);
             System.Windows.Forms.MessageBox.Show("删除完成");
         }
 

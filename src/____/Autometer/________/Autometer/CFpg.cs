@@ -255,9 +255,9 @@ namespace Autometer
                         times[x + y].sttime = jhs[y];
                         times[x + y].edtime = jhs[y + 1];
                         times[x + y].sttimea = temp_edrq.Date.ToString("yyyy-MM-dd") + " " + jhs[y];
-                        if (jhs[y + 1] == "24:00")
+                        if (jhs[y + 1] == "24:00" || jhs[y + 1] == "00:00")
                         {
-                            times[x + y].edtimea = temp_edrq.Date.AddDays(1).ToString("yyyy-MM-dd") + " 0:00";
+                            times[x + y].edtimea = temp_edrq.Date.AddDays(1).ToString("yyyy-MM-dd") + " 00:00";
                         }
                         else
                         {

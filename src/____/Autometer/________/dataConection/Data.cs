@@ -184,7 +184,10 @@ namespace dataConection
             }
             catch (Exception ex)
             {
-                cmd.Transaction.Rollback();
+                if (cmd.Transaction != null)
+                {
+                    cmd.Transaction.Rollback();
+                }
                 throw(ex);
             }
             finally
@@ -223,7 +226,10 @@ namespace dataConection
             }
             catch (Exception ex)
             {
-                cmd.Transaction.Rollback();
+                if (cmd.Transaction != null)
+                {
+                    cmd.Transaction.Rollback();
+                }
                 throw (ex);
             }
             finally
@@ -264,7 +270,10 @@ namespace dataConection
                 }
                 catch (Exception ex)
                 {
-                    cmd.Transaction.Rollback();
+                    if (cmd.Transaction != null)
+                    {
+                        cmd.Transaction.Rollback();
+                    }
                     throw(ex);
                 }
                 finally
@@ -411,7 +420,10 @@ namespace dataConection
             }
             catch (Exception ex)
             {
-                cmd.Transaction.Rollback();
+                if (cmd.Transaction != null)
+                {
+                    cmd.Transaction.Rollback();
+                }
                 throw(ex);
             }
             finally
@@ -448,7 +460,10 @@ namespace dataConection
             }
             catch (Exception ex)
             {
-                cmd.Transaction.Rollback();
+                if (cmd.Transaction != null)
+                {
+                    cmd.Transaction.Rollback();
+                }
                 throw (ex);
             }
             finally
@@ -490,6 +505,10 @@ namespace dataConection
             {
                 composeStrA = value1;
             }
+            if (value2 == null)
+            {
+                value2 = "null";
+            }
             if(value2.ToLower()=="null")
             {
                 if (composeStrB != "")
@@ -505,11 +524,11 @@ namespace dataConection
             {
                 if (composeStrB != "")
                 {
-                    composeStrB = composeStrB + "~'" + value2 + "' ";
+                    composeStrB = composeStrB + "~'" + value2.Replace("'", "''") + "' ";
                 }
                 else
                 {
-                    composeStrB = "'" + value2 + "'";
+                    composeStrB = "'" + value2.Replace("'", "''") + "'";
                 }
 
             }  
