@@ -101,7 +101,16 @@ namespace AutoMeter.Tests
                 Ui.Get<RadioButton>(form, "radmin").Checked = true;
                 Ui.Get<TextBox>(form, "txtMin").Text = "15";
                 Ui.Click(form, "button1");
+
+                form = OpenPlan("新增", 0, "");
+                Ui.Get<TextBox>(form, "txtJihuaname").Text = "每零分钟";
+                Ui.Get<RadioButton>(form, "radmin").Checked = true;
+                Ui.Get<TextBox>(form, "txtMin").Text = "0";
+                Ui.Click(form, "button1");
+                Assert.Equal("输入格式不正确", Ui.Messages[6]);
+                form.Close();
             });
+            Assert.Null(Plan("每零分钟"));
             DataRow month = Plan("每月计划"), week = Plan("每周计划"), day = Plan("每天计划"), minute = Plan("分钟计划");
             Assert.Equal(new object[] { "月", 2, "26,05", "08:30,17:00" }, new[] { month["方式"], month["次数"], month["天"], month["时间"] });
             Assert.Equal(new object[] { "周", 2, "1,0", "07:30,07:30" }, new[] { week["方式"], week["次数"], week["天"], week["时间"] });

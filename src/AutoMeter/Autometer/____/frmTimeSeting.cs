@@ -817,6 +817,12 @@ namespace Autometer
                 stJihua.sum =1;
                 stJihua.fanshi="分钟";
                 stJihua.time = txtMin.Text;
+                short minutes;
+                if(!short.TryParse(stJihua.time, out minutes) || minutes == 0)
+                {
+                    System.Windows.Forms.MessageBox.Show("输入格式不正确");
+                    return;
+                }
             }
 
 
@@ -1095,6 +1101,12 @@ namespace Autometer
                 stJihua.sum =1;
                 stJihua.fanshi="分钟";
                 stJihua.time = txtMin.Text;
+                short minutes;
+                if(!short.TryParse(stJihua.time, out minutes) || minutes == 0)
+                {
+                    System.Windows.Forms.MessageBox.Show("输入格式不正确");
+                    return;
+                }
             }
             //测试字段是否合法
             if(stJihua.jihuaName=="")
