@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AutoMeter.Tests
 {
-    /// <summary>Peak/flat/valley periods, readings, the analysis screen and the data entry screen (J6, J7, J9-J11).</summary>
+    /// <summary>Peak/flat/valley periods, readings, the analysis screen and the data entry screen.</summary>
     public class FpgTests
     {
         static readonly DateTime Day = new DateTime(2026, 11, 2);

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace AutoMeter.Tests
 {
-    /// <summary>The start, reading plans, their meters and the scheduled reading (J1-J5, J8).</summary>
+    /// <summary>The start, reading plans, their meters and the scheduled reading.</summary>
     public class PlanTests
     {
         public PlanTests()

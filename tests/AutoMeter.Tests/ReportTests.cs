@@ -5,7 +5,7 @@ using Xunit;
 
 namespace AutoMeter.Tests
 {
-    /// <summary>Usage statistics by department and by meter group (J12).</summary>
+    /// <summary>Usage statistics by department and by meter group.</summary>
     public class ReportTests
     {
         static readonly DateTime Day = new DateTime(2026, 11, 2);

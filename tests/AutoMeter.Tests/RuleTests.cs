@@ -9,7 +9,7 @@ using Xunit;
 
 namespace AutoMeter.Tests
 {
-    /// <summary>The rules the screens rest on: the tree, the date bounds, the SQL helpers, CFpg, ping and MD5 (J13-J17).</summary>
+    /// <summary>The rules the screens rest on: the tree, the date bounds, the SQL helpers, CFpg, ping and MD5.</summary>
     public class RuleTests
     {
         [Fact]
