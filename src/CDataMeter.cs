@@ -58,8 +58,7 @@ namespace Autometer
             StruTime t;
             DateTime dt=DateTime.Now;
             StruTime[] ts;
-            int month = dt.Month;
-            t.month = month.ToString();
+            t.month = dt.Month.ToString();
             t.day = dt.Day.ToString();
             t.time = dt.TimeOfDay.ToString();
             t.week = Convert.ToInt16(dt.DayOfWeek).ToString();
@@ -97,12 +96,10 @@ namespace Autometer
 
                 if (x[i].fanshi == "分钟")
                 {
-                    DateTime newtime = DateTime.Now;
-                    newtime = newtime.AddSeconds(-dt.Second);
                     dt = dt.AddMilliseconds(-dt.Millisecond);
                     TimeSpan ts1 = dt - dt.Date;
-                    int days = (int)Math.Floor(ts1.TotalMinutes);
-                    int shenyu = days % Convert.ToInt16(x[i].time);
+                    int minutes = (int)Math.Floor(ts1.TotalMinutes);
+                    int shenyu = minutes % Convert.ToInt16(x[i].time);
                     bz = false;
                     if (shenyu == 0)
                     {
