@@ -124,12 +124,10 @@ namespace Autometer
                     str = xx + "," + yy;
                 }
             }
-            string s;
             string temp;
             string[] str1;
             temp = "";
-            s = str;
-            str1 = s.Split(new Char[] { ',' });
+            str1 = str.Split(new Char[] { ',' });
             for (i = 0; i < str1.Length; i++)
             {
                 if ((temp != "") && (temp == str1[i]))
@@ -163,9 +161,8 @@ namespace Autometer
         /// </summary>
         public void timeAnlyse(string x, ref string h, ref string m)
         {
-            string t = x;
             string[] tx;
-            tx = t.Split(new Char[] { ':' });
+            tx = x.Split(new Char[] { ':' });
             h = tx[0];
             m = tx[1];
 
@@ -176,19 +173,19 @@ namespace Autometer
         /// </summary>
         public void saveFPGjh()
         {
-            string mc;
+            string timeStr;
             struFPGtime[] fpch;
             fpch = FPGread();
             FPGsort(fpch);
-            mc = FPGgenralTimeStr(fpch);
+            timeStr = FPGgenralTimeStr(fpch);
             string[] tx;
-            tx = mc.Split(new Char[] { ',' });
+            tx = timeStr.Split(new Char[] { ',' });
             string sql;
             sql = "delete from 抄表_计划 where 计划名称='峰平谷抄表计划'"; 
             dataConection.Data.ExecuteNoneQuery(sql);
 
             sql = "insert into 抄表_计划 (计划名称,方式,次数,时间) values('峰平谷抄表计划','天'," + tx.Length 
-                +",'" + mc.ToString()+ "')";
+                +",'" + timeStr + "')";
             dataConection.Data.ExecuteNoneQuery(sql);
         }
 
@@ -231,21 +228,20 @@ namespace Autometer
             int dayNum = ts.Days;
 
             string sql;
-            string jhmc = "";
+            string jh = "";
             sql = "select * from  抄表_计划 where 计划名称='峰平谷抄表计划' ";
             System.Data.DataTable dt = dataConection.Data.GetDataTable(sql);
             if (dt.Rows.Count > 0)
             {
-                jhmc = dt.Rows[0]["时间"].ToString();
+                jh = dt.Rows[0]["时间"].ToString();
             }
             string[] jhs;
-            string jh = jhmc;
             jhs = jh.Split(new Char[] { ',' });
             dayNum = ts.Days * (jhs.Length - 1);
             times = new struFPGtime[dayNum];
             //峰平谷数据初始化
             DateTime temp_edrq;
-            temp_edrq = Convert.ToDateTime(dt1);
+            temp_edrq = dt1;
             for (int x = 0; x < dayNum; x = x + jhs.Length - 1)
             {
                 {
