@@ -582,8 +582,7 @@ namespace Autometer
                 c1FlexGrid2.Rows[0]["时间"] = "时间";
 
                 string strSql = "select * from 抄表_计划 where id=" + id;
-                System.Data.DataTable dt = new System.Data.DataTable();
-                dt = dataConection.Data.GetDataTable(strSql);
+                System.Data.DataTable dt = dataConection.Data.GetDataTable(strSql);
                 string fanshi = dt.Rows[0]["方式"].ToString();
                 string tian = dt.Rows[0]["天"].ToString();
                 string shijian = dt.Rows[0]["时间"].ToString();
@@ -776,38 +775,38 @@ namespace Autometer
             {
                 stJihua.jihuaName = txtJihuaname.Text;
                 day_Merge(ref stJihua.time );
-                string[] tttt = stJihua.time.Split(',');
-                stJihua.sum =tttt.Length ;
+                string[] times = stJihua.time.Split(',');
+                stJihua.sum =times.Length ;
                 stJihua.fanshi ="天";
             }
             if(radmonth.Checked)
             {
                 stJihua.jihuaName = txtJihuaname.Text;
                 month_Merge(ref stJihua.day  ,ref stJihua.time );
-                string[] tttt = stJihua.day.Split(',');
-                stJihua.sum = tttt.Length ;
+                string[] days = stJihua.day.Split(',');
+                stJihua.sum = days.Length ;
                 stJihua.fanshi ="月";
             }
             if(radweek.Checked)
             {
                 stJihua.jihuaName = txtJihuaname.Text;
                 stJihua.day = getWeekstr();
-                string[] tttt = stJihua.day.Split(',');
-                stJihua.sum =tttt.Length ;
+                string[] days = stJihua.day.Split(',');
+                stJihua.sum =days.Length ;
                 //需要时间个数相同
-                string tt = "";
+                string weekTimes = "";
                 for( int i = 0; i < stJihua.sum;i++)
                 {
-                    if(tt!="")
+                    if(weekTimes!="")
                     {
-                        tt += "," + txtWeekTime.Text;
+                        weekTimes += "," + txtWeekTime.Text;
                     }
                     else
                     {
-                        tt = txtWeekTime.Text;
+                        weekTimes = txtWeekTime.Text;
                     }
                 }
-                stJihua.time = tt;
+                stJihua.time = weekTimes;
                 stJihua.fanshi ="周";
 
             }
@@ -1060,38 +1059,38 @@ namespace Autometer
             {
                 stJihua.jihuaName = txtJihuaname.Text;
                 day_Merge(ref stJihua.time );
-                string[] tttt = stJihua.time.Split(',');
-                stJihua.sum =tttt.Length ;
+                string[] times = stJihua.time.Split(',');
+                stJihua.sum =times.Length ;
                 stJihua.fanshi ="天";
             }
             if(radmonth.Checked)
             {
                 stJihua.jihuaName = txtJihuaname.Text;
                 month_Merge(ref stJihua.day  ,ref stJihua.time );
-                string[] tttt = stJihua.day.Split(',');
-                stJihua.sum = tttt.Length ;
+                string[] days = stJihua.day.Split(',');
+                stJihua.sum = days.Length ;
                 stJihua.fanshi ="月";
             }
             if(radweek.Checked)
             {
                 stJihua.jihuaName = txtJihuaname.Text;
                 stJihua.day = getWeekstr();
-                string[] tttt = stJihua.day.Split(',');
-                stJihua.sum =tttt.Length ;
+                string[] days = stJihua.day.Split(',');
+                stJihua.sum =days.Length ;
                 //需要时间个数相同
-                string tt = "";
+                string weekTimes = "";
                 for( int i = 0; i < stJihua.sum;i++)
                 {
-                    if(tt!="")
+                    if(weekTimes!="")
                     {
-                        tt += "," + txtWeekTime.Text;
+                        weekTimes += "," + txtWeekTime.Text;
                     }
                     else
                     {
-                        tt = txtWeekTime.Text;
+                        weekTimes = txtWeekTime.Text;
                     }
                 }
-                stJihua.time = tt;
+                stJihua.time = weekTimes;
                 stJihua.fanshi ="周";
 
             }
