@@ -201,16 +201,16 @@ namespace Autometer
             ArrayList sqls = new ArrayList();
             if (lx == "修改")
             {
-                sql = "update 抄表_计划 set  计划名称='" + sqlText(x.jihuaName.ToString()) + "',方式='" + sqlText(x.fanshi.ToString()) + "',次数='" + x.sum.ToString() +
-                                                 "', 天='" + sqlText(x.day.ToString()) + "',时间='" + sqlText(x.time.ToString()) + "'  where id=" + x.id + "";
+                sql = "update 抄表_计划 set  计划名称='" + sqlText(x.jihuaName) + "',方式='" + sqlText(x.fanshi) + "',次数='" + x.sum.ToString() +
+                                                 "', 天='" + sqlText(x.day) + "',时间='" + sqlText(x.time) + "'  where id=" + x.id + "";
                 sqls.Add(sql);
-                sql = "update 抄表_计划任务电表 set 计划名称='" + sqlText(x.jihuaName.ToString()) + "' where 计划名称='" + sqlText(jihuaName) + "'";
+                sql = "update 抄表_计划任务电表 set 计划名称='" + sqlText(x.jihuaName) + "' where 计划名称='" + sqlText(jihuaName) + "'";
                 sqls.Add(sql);
             }
             else
             {
-                sql = "insert into 抄表_计划 (计划名称,方式,次数,天,时间) values('" + sqlText(x.jihuaName.ToString()) + "','" + sqlText(x.fanshi.ToString()) + "','" + x.sum.ToString() +
-                                                "','" + sqlText(x.day.ToString()) + "','" + sqlText(x.time.ToString()) + "')";
+                sql = "insert into 抄表_计划 (计划名称,方式,次数,天,时间) values('" + sqlText(x.jihuaName) + "','" + sqlText(x.fanshi) + "','" + x.sum.ToString() +
+                                                "','" + sqlText(x.day) + "','" + sqlText(x.time) + "')";
                 sqls.Add(sql);
             }
 

@@ -199,7 +199,7 @@ namespace Autometer{
 					//电表编号
 					String bianhao=(String)c1FlexGrid1.Rows[i]["电表编号"];
 
-					sql="insert into 抄表_计划任务电表 (计划名称,电表编号) values('"+sqlText(JihuaName)+"','"+sqlText(bianhao.ToString())+"')";
+					sql="insert into 抄表_计划任务电表 (计划名称,电表编号) values('"+sqlText(JihuaName)+"','"+sqlText(bianhao)+"')";
 					dataConection.Data.ExecuteNoneQuery(sql);
 				}
 			}
