@@ -461,9 +461,8 @@ namespace Autometer
             sql = "dbo.TELLEVAN_sp_GetDeptTree_Ref  @p_UserID=1,@p_Language='" + QuoteSql(Program.GetCultureName()) + "'";
             dt = dataConection.Data.GetDataTable(sql);
             TreeView1.DataSource = dt;
-            foreach (TreeNode var in TreeView1.Nodes)
+            foreach (TELLEVAN.Windows.Forms.TreeNode node in TreeView1.Nodes)
             {
-                TELLEVAN.Windows.Forms.TreeNode node = (TELLEVAN.Windows.Forms.TreeNode) var;
                 if (node.NodeID == "001")
                 {
                     node.Checked = true;
@@ -484,9 +483,8 @@ namespace Autometer
                 "select 0 as [ID],-1 as [FaID],'所有分组' as [cName],0 as [cCode] union select [ID],[FaID],[cName],[cCode] from dbZhiBan.dbo.sb_MeterGroup where bDel<>1 order by [cCode]";
             dt = dataConection.Data.GetDataTable(sql);
             TreeView2.DataSource = dt;
-            foreach (TreeNode var in TreeView2.Nodes)
+            foreach (TELLEVAN.Windows.Forms.TreeNode node in TreeView2.Nodes)
             {
-                TELLEVAN.Windows.Forms.TreeNode node = (TELLEVAN.Windows.Forms.TreeNode) var;
                 if (node.NodeID == "0")
                 {
                     node.Checked = true;

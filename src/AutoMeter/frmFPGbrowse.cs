@@ -323,9 +323,7 @@ namespace Autometer
 				sf.CheckPathExists=true;
 				sf.DefaultExt=".xls";
 				sf.Filter ="Excel文件(*.xls)|*.xls";
-				System.Windows.Forms.DialogResult a;
-				a=sf.ShowDialog();
-				if(a==System.Windows.Forms.DialogResult.OK)
+				if(sf.ShowDialog()==System.Windows.Forms.DialogResult.OK)
 				{
 					string path=sf.FileName;
 					if(path=="")
