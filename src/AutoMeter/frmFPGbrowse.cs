@@ -237,17 +237,17 @@ namespace Autometer
 			this.Cursor = Cursors.WaitCursor;
 			if (this.radioButton1.Checked)
 			{
-				queryHz2();
+				queryHz();
 			} 			
 			else 
 			{
-				queryMx2();
+				queryMx();
 			}
 
 			this.Cursor = Cursors.Default;
 		}
 
-		private void queryMx2()
+		private void queryMx()
 		{
 			string strSql = "HD_sp_GetMeterDetails @p_Begin='"+this.txtStrq.Value.ToString("yyyy-MM-dd HH:ss")
 				+"',@p_End='"+this.txtEdrq.Value.ToString("yyyy-MM-dd HH:ss")+"',@p_MeterCode='"+this.textBh.Text.Trim().Replace("'", "''")+"'";
@@ -258,7 +258,7 @@ namespace Autometer
 			ResetColumnNames(ref c1FlexGrid1);
 		}
 
-		private void queryHz2()
+		private void queryHz()
 		{
 			string strSql = "HD_sp_GetMeterTotal @p_begintime='"+this.txtStrq.Value.ToString("yyyy-MM-dd HH:ss")
 				+"',@p_endtime='"+this.txtEdrq.Value.ToString("yyyy-MM-dd HH:ss")+"'";
