@@ -113,44 +113,44 @@ namespace Autometer
             string str = "";
             for (i = 0; i < x.Length; i++)
             {
-                string xx = x[i].sttime;
-                string yy = x[i].edtime;
+                string sttime = x[i].sttime;
+                string edtime = x[i].edtime;
                 if (str != "")
                 {
-                    str = str + "," + xx + "," + yy;
+                    str = str + "," + sttime + "," + edtime;
                 }
                 else
                 {
-                    str = xx + "," + yy;
+                    str = sttime + "," + edtime;
                 }
             }
             string temp;
-            string[] str1;
+            string[] times;
             temp = "";
-            str1 = str.Split(new Char[] { ',' });
-            for (i = 0; i < str1.Length; i++)
+            times = str.Split(new Char[] { ',' });
+            for (i = 0; i < times.Length; i++)
             {
-                if ((temp != "") && (temp == str1[i]))
+                if ((temp != "") && (temp == times[i]))
                 {
-                    str1[i] = "";
+                    times[i] = "";
                 }
-                if (str1[i] != "")
+                if (times[i] != "")
                 {
-                    temp = str1[i];
+                    temp = times[i];
                 }
             }
             str = "";
-            for (i = 0; i < str1.Length; i++)
+            for (i = 0; i < times.Length; i++)
             {
-                if (str1[i] != "")
+                if (times[i] != "")
                 {
                     if (str == "")
                     {
-                        str = str1[i];
+                        str = times[i];
                     }
                     else
                     {
-                        str = str + "," + str1[i];
+                        str = str + "," + times[i];
                     }
                 }
             }
