@@ -599,10 +599,8 @@ namespace dataConection
             string strUpdate = "";
             string strInsertA = "";
             string strInsertB = "";
-            string strAA = composeStrA;
-            strArry = strAA.Split(new char[] { '~' });
-            string strBB = composeStrB;
-            strArryB = strBB.Split(new char[] { '~' });
+            strArry = composeStrA.Split(new char[] { '~' });
+            strArryB = composeStrB.Split(new char[] { '~' });
             int j;
             if (lb.ToLower() == "insert")
             {
@@ -772,9 +770,9 @@ namespace dataConection
         public static string GetMd5Str(string ConvertString)
         {
             MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
-            string t2 = BitConverter.ToString(md5.ComputeHash(System.Text.Encoding.Default.GetBytes(ConvertString)), 4, 8);
-            t2 = t2.Replace("-", "");
-            return t2;
+            string result = BitConverter.ToString(md5.ComputeHash(System.Text.Encoding.Default.GetBytes(ConvertString)), 4, 8);
+            result = result.Replace("-", "");
+            return result;
         }
 
         /// <summary>
