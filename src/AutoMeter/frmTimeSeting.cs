@@ -832,15 +832,15 @@ namespace Autometer
                 return;
             }
             
-            string strSql1;
+            string strSql;
             System.Data.DataTable dt;
 
             // 测试计划名称是否合法
             if(lx == "新增")
             {
                 // 查询计划名称是否存在
-                strSql1 = "select * from 抄表_计划 where 计划名称='"+ stJihua.jihuaName.Replace("'", "''")+"'";
-                dt = dataConection.Data.GetDataTable(strSql1);
+                strSql = "select * from 抄表_计划 where 计划名称='"+ stJihua.jihuaName.Replace("'", "''")+"'";
+                dt = dataConection.Data.GetDataTable(strSql);
                 if(dt.Rows.Count >0)
                 {
                     System.Windows.Forms.MessageBox.Show("已经有同名的计划，请重新输入计划名称");
