@@ -761,6 +761,13 @@ namespace Autometer
             dgv.Rows.Remove(curr);
         }
 
+        //分钟间隔须是调度能整除的非零整数
+        private static bool isMinuteInterval(string text)
+        {
+            short minutes;
+            return short.TryParse(text, out minutes) && minutes != 0;
+        }
+
         private void button1_Click(object sender, System.EventArgs e)
         {
             //保存修改
@@ -816,8 +823,7 @@ namespace Autometer
                 stJihua.sum =1;
                 stJihua.fanshi="分钟";
                 stJihua.time = txtMin.Text;
-                short minutes;
-                if(!short.TryParse(stJihua.time, out minutes) || minutes == 0)
+                if(!isMinuteInterval(stJihua.time))
                 {
                     System.Windows.Forms.MessageBox.Show("输入格式不正确");
                     return;
@@ -1100,8 +1106,7 @@ namespace Autometer
                 stJihua.sum =1;
                 stJihua.fanshi="分钟";
                 stJihua.time = txtMin.Text;
-                short minutes;
-                if(!short.TryParse(stJihua.time, out minutes) || minutes == 0)
+                if(!isMinuteInterval(stJihua.time))
                 {
                     System.Windows.Forms.MessageBox.Show("输入格式不正确");
                     return;
